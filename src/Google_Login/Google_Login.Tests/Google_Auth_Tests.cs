@@ -20,11 +20,19 @@ namespace Google_Login {
 		[Fact]
 		public void Google_Uri_Uses_Stored_Web_Port() {
 			Open_Key(Reg_Key_name).SetValue("Web_Port", "8123");
+			Google_Auth Auth = new Google_Auth();
+			string Uri = Auth.Google_Uri();
 
-			Assert.Equal("https://accounts.google.com/o/oauth2/auth?scope=openid+email&state=&redirect_uri=http%3a%2f%2f127.0.0.1%3a8123%2fLogin.xml%3fType%3dGoogle%26FromDev%3dGoogle_PC"
+			Assert.Equal("https://accounts.google.com/o/oauth2/auth?scope=openid+email&state=" + Auth.State + "&redirect_uri=http%3a%2f%2f127.0.0.1%3a8123%2fLogin.xml%3fType%3dGoogle%26FromDev%3dGoogle_PC"
 				+ Environment.MachineName
 				+ "&response_type=code&client_id=YOUR_CLIENT_ID.apps.googleusercontent.com&approval_prompt=force",
-				new Google_Auth().Google_Uri());
+				Uri);
+
+			// Each address gets its own unguessable state.
+			string First_State = Auth.State;
+			Auth.Google_Uri();
+			Assert.Equal(32, First_State.Length);
+			Assert.NotEqual(First_State, Auth.State);
 		}
 
 		[Fact]
@@ -35,6 +43,10 @@ namespace Google_Login {
 			Assert.Equal("8000", Open_Key("SOFTWARE\\Test_Missing").GetValue("Web_Port"));
 			Assert.Equal("8000", Auth.Get_Web_Port("SOFTWARE\\Test_Missing", "Web_Port", "9000"));
 			Assert.Equal("8000", Open_Key("SOFTWARE\\Test_Missing").GetValue("Web_Port"));
+
+			Open_Key("SOFTWARE\\Test_Empty");
+			Assert.Equal("8000", Auth.Get_Web_Port("SOFTWARE\\Test_Empty", "Web_Port", "8000"));
+			Assert.Equal("8000", Open_Key("SOFTWARE\\Test_Empty").GetValue("Web_Port"));
 		}
 
 		[Fact]

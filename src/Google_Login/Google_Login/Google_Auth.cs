@@ -5,9 +5,16 @@ using System.Web;
 namespace Google_Login {
 	public class Google_Auth {
 		
+		// The anti-forgery state of the last address built; the login callback compares it with the state it receives.
+		public string State { get; private set; }
+
 		public string Google_Uri() {
         
 			string Web_port_num = "";
+
+			byte[] State_bytes = new byte[16];
+			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(State_bytes);
+			State = BitConverter.ToString(State_bytes).Replace("-", "");
 
 			Web_port_num = Get_Web_Port("SOFTWARE\\NORRANO\\AppCenter\\ApInfo\\CloudStation_Server\\HOMECLOUD", "Web_Port", "8000"); 
 	        
@@ -16,7 +23,7 @@ namespace Google_Login {
 			GoogleURI = String.Format( GoogleURI, 
 										System.Web.HttpUtility.UrlEncode("openid email"), 
 
-										"", 
+										State, 
 										System.Web.HttpUtility.UrlEncode( "http://127.0.0.1:" + Web_port_num + "/Login.xml?Type=Google&FromDev=Google_PC" +  System.Environment.MachineName ) ,
 
 										System.Web.HttpUtility.UrlEncode("YOUR_CLIENT_ID.apps.googleusercontent.com") );
@@ -86,7 +93,7 @@ namespace Google_Login {
 
 		private String[] Get_OEM_Key(string Key_name)
 		{ 
-			RegistryKey rk = Registry.LocalMachine.CreateSubKey("SOFTWARE\\NORRANO\\AppCenter\\ApInfo\\CloudStation_Server\\HOMECLOUD");
+			RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\NORRANO\\AppCenter\\ApInfo\\CloudStation_Server\\HOMECLOUD") ?? Registry.LocalMachine.CreateSubKey("SOFTWARE\\NORRANO\\AppCenter\\ApInfo\\CloudStation_Server\\HOMECLOUD");
 
 			String[] Value_Data;
 		
@@ -113,7 +120,12 @@ namespace Google_Login {
 			{
 				RegistryKey localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
 
-				RegistryKey rk = localKey.CreateSubKey(Reg_Key_name, RegistryKeyPermissionCheck.ReadWriteSubTree);
+				RegistryKey rk = localKey.OpenSubKey(Reg_Key_name);
+
+				if (rk == null || rk.GetValue(Key_name) == null)
+				{
+					rk = localKey.CreateSubKey(Reg_Key_name, RegistryKeyPermissionCheck.ReadWriteSubTree);
+				}
 				  
 				if (rk != null)
 				{
