@@ -10,13 +10,11 @@ namespace Google_Login {
 
 		public string Google_Uri() {
         
-			string Web_port_num = "";
-
 			byte[] State_bytes = new byte[16];
 			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(State_bytes);
 			State = BitConverter.ToString(State_bytes).Replace("-", "");
 
-			Web_port_num = Get_Web_Port("SOFTWARE\\NORRANO\\AppCenter\\ApInfo\\CloudStation_Server\\HOMECLOUD", "Web_Port", "8000"); 
+			string Web_port_num = Get_Web_Port("SOFTWARE\\NORRANO\\AppCenter\\ApInfo\\CloudStation_Server\\HOMECLOUD", "Web_Port", "8000"); 
 	        
 			string GoogleURI = "https://accounts.google.com/o/oauth2/auth?scope={0}&state={1}&redirect_uri={2}&response_type=code&client_id={3}&approval_prompt=force";
 
